@@ -1,0 +1,50 @@
+/*
+ * Moves its transform like a desktop free camera. The horizontal and vertical axes move it along
+ * its own right and forward at moveSpeed per second, and mouse deltas build up into yaw and a
+ * pitch clamped to ±80°. The cursor is locked and hidden on start.
+ */
+using UnityEngine;
+
+namespace quataVex;
+
+public class AirstrikeDebugger : MonoBehaviour
+{
+	[Header("头部对象（联动 UILookAtPlayer）")]
+	public Transform headTransform;
+
+	[Header("移动速度")]
+	public float moveSpeed = 5f;
+
+	[Header("鼠标灵敏度")]
+	public float mouseSensitivity = 2f;
+
+	private float rotationX = 0f;
+
+	private float rotationY = 0f;
+
+	private void Start()
+	{
+		Cursor.lockState = CursorLockMode.Locked;
+		Cursor.visible = false;
+	}
+
+	private void Update()
+	{
+		float axis = Input.GetAxis("Horizontal");
+		float axis2 = Input.GetAxis("Vertical");
+		Vector3 vector = (base.transform.right * axis + base.transform.forward * axis2) * moveSpeed * Time.deltaTime;
+		base.transform.position += vector;
+		float num = Input.GetAxis("Mouse X") * mouseSensitivity;
+		float num2 = Input.GetAxis("Mouse Y") * mouseSensitivity;
+		rotationY += num;
+		rotationX -= num2;
+		rotationX = Mathf.Clamp(rotationX, -80f, 80f);
+		base.transform.rotation = Quaternion.Euler(rotationX, rotationY, 0f);
+		if (headTransform != null)
+		{
+			// Keeps the head 1.6 units above this transform, with the same rotation.
+			headTransform.position = base.transform.position + Vector3.up * 1.6f;
+			headTransform.rotation = base.transform.rotation;
+		}
+	}
+}
