@@ -102,6 +102,7 @@ namespace FNAFModeScripts
                 lastDebugSwitchState = debugSwitchState;
 
                 switchDown = debugSwitchState;
+                if (flipper != null) flipper.m_isLargeAperture = switchDown;
                 PlaySwitchAnimation(switchDown);
                 PlayToggleSound();
 
@@ -120,7 +121,8 @@ namespace FNAFModeScripts
             {
                 debugForceOpen = false;
                 switchDown = false;
-                debugSwitchState = false;
+                lastDebugSwitchState = debugSwitchState = false;
+                if (flipper != null) flipper.m_isLargeAperture = switchDown;
                 PlaySwitchAnimation(false);
                 PlayToggleSound();
                 PlayOpenSound();
@@ -131,7 +133,8 @@ namespace FNAFModeScripts
             {
                 debugForceClose = false;
                 switchDown = true;
-                debugSwitchState = true;
+                lastDebugSwitchState = debugSwitchState = true;
+                if (flipper != null) flipper.m_isLargeAperture = switchDown;
                 PlaySwitchAnimation(true);
                 PlayToggleSound();
                 PlayCloseSound();
@@ -151,7 +154,7 @@ namespace FNAFModeScripts
             {
                 switchDown = !switchDown;
 
-                debugSwitchState = switchDown; // 同步 debug
+                lastDebugSwitchState = debugSwitchState = switchDown; // 同步 debug
                 PlaySwitchAnimation(switchDown);
                 PlayToggleSound(); // 点击即响
 
