@@ -91,14 +91,14 @@ namespace FNAFModeScripts
 
 
             // 玩家首次进入开门触发器
-            if (other == openTrigger && !opened)
+            if (other.bounds.Intersects(openTrigger.bounds) && !opened)
             {
                 opened = true;
                 StartCoroutine(OpenDoor());
             }
 
             // 玩家首次进入鬼脸触发器
-            if (other == scareTrigger && !scared)
+            if (other.bounds.Intersects(scareTrigger.bounds) && !scared)
             {
                 scared = true;
                 StartCoroutine(ScareAndClose());
