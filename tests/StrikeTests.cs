@@ -518,13 +518,19 @@ public class StrikeTests : SceneTest
     }
 
     [Fact]
-    public void SpawnAudioMissileAndKillTimerDoTheirOneJob()
+    public void SpawnAudioPlaysOneOfItsClips()
     {
         var voice = Add<PlayRandomAudioWhenSpawn>();
         voice.audioSource = voice.gameObject.AddComponent<AudioSource>();
         voice.audioClips = new[] { Clip("a"), Clip("b") };
-        var kill = Add<SuperKillAfter>();
-        kill.killDelay = 0.5f;
+        Play();
+        Run(0.1f);
+        Assert.Contains(Assert.Single(voice.audioSource.OneShots), voice.audioClips);
+    }
+
+    [Fact]
+    public void MissileWarnsThenFliesItsArcAndIsGoneOnArrival()
+    {
         var missile = Add<ShredderMissileController>();
         missile.launchPos = Obj("Silo").transform;
         missile.targetPos = Obj("Target", x: 100f).transform;
@@ -533,20 +539,26 @@ public class StrikeTests : SceneTest
         missile.warningDuration = 0.5f;
         missile.flightTime = 1f;
         Play();
-        Run(0.1f);
-        Assert.Contains(Assert.Single(voice.audioSource.OneShots), voice.audioClips);
+        Run(0.4f);
         Assert.True(missile.warningAudio.isPlaying);
         Assert.Empty(Found("Missile(Clone)"));
-        Assert.True(kill);
-
-        Run(0.5f);
-        Assert.False(kill);
-        Run(0.45f);
+        Run(0.65f);
         var flying = Assert.Single(Found("Missile(Clone)"));
         Assert.InRange(flying.transform.position.x, 45f, 60f);
         Assert.InRange(flying.transform.position.y, 19f, 20f);
         Run(0.6f);
         Assert.Empty(Found("Missile(Clone)"));
     }
-}
 
+    [Fact]
+    public void KillTimerDestroysItsObjectAfterTheDelay()
+    {
+        var kill = Add<SuperKillAfter>();
+        kill.killDelay = 0.5f;
+        Play();
+        Run(0.5f);
+        Assert.True(kill);
+        Run(0.1f);
+        Assert.False(kill);
+    }
+}
