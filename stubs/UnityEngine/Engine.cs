@@ -45,14 +45,16 @@ namespace UnityEngine
             frame++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            foreach (var b in Behaviours())
+            // One snapshot serves all three: what is made later in the step has not started yet.
+            var behaviours = Scene.SelectMany(g => g.components).OfType<MonoBehaviour>().ToArray();
+            foreach (var b in behaviours)
                 if (b.live && !b.started)
                 {
                     b.started = true;
                     Call(b, "Start");
                 }
-            foreach (var b in Behaviours()) if (b.live && b.started) Call(b, "FixedUpdate");
-            foreach (var b in Behaviours()) if (b.live && b.started) Call(b, "Update");
+            foreach (var b in behaviours) if (b.live && b.started) Call(b, "FixedUpdate");
+            foreach (var b in behaviours) if (b.live && b.started) Call(b, "Update");
             foreach (var c in coroutines.ToArray())
                 if (!c.done && c.frame < frame && Ready(c)) Resume(c);
             coroutines.RemoveAll(c => c.done);
@@ -71,8 +73,6 @@ namespace UnityEngine
             Input.EndStep();
             if (pendingScene != null) LoadScene();
         }
-
-        static MonoBehaviour[] Behaviours() => Scene.ToArray().SelectMany(g => g.components).OfType<MonoBehaviour>().ToArray();
 
         // Calls a method of any access by name, as the engine's messages do.
         internal static bool Call(object target, string method, object arg = null)
