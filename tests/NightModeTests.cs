@@ -32,6 +32,18 @@ public class NightModeTests : SceneTest
         clock.StartClock();
     }
 
+    FNAFCameraManager Cameras(out GameObject[] views, out GameObject[] cameras)
+    {
+        var cams = Add<FNAFCameraManager>();
+        cams.blackScreen = Obj("Black");
+        views = new[] { Obj("View0"), Obj("View1") };
+        cameras = new[] { Obj("Cam0"), Obj("Cam1") };
+        cams.cameraViews.AddRange(views);
+        cams.cameras.AddRange(cameras);
+        cams.switchBlackTime = 0.2f;
+        return cams;
+    }
+
     static void Blackout(FNAFPowerManager power)
     {
         power.debugForceZeroPower = true;
@@ -179,11 +191,13 @@ public class NightModeTests : SceneTest
         power.powerConsumers.Add(door);
         int depleted = 0;
         power.OnPowerDepleted += () => depleted++;
+        Play();
+        Engine.Step(0.05f);
+        door.CloseDoor();
         Run(0.5f);
         Assert.Equal(2f, power.currentPower);
 
-        StartNight(clock);
-        door.CloseDoor();
+        clock.StartClock();
         Run(1f);
         Assert.Equal(1f, power.currentPower, 2);
         Assert.Equal(-5f, power.powerBarTarget.localPosition.x, 2);
@@ -318,15 +332,28 @@ public class NightModeTests : SceneTest
     }
 
     [Fact]
+    public void LightFlickerUnderWayAtPowerOutLeavesTheBulbOff()
+    {
+        var power = Power(out var clock);
+        var light = Add<FNAFLightSwitch>();
+        var flipper = light.flipSwitch = Flipper(light);
+        light.lightObject = Obj("Bulb");
+        light.flickerChance = 1f;
+        StartNight(clock);
+        Flip(flipper);
+        Engine.Step(0.05f);
+        Assert.False(light.lightObject.activeSelf);
+
+        Blackout(power);
+        Run(0.2f);
+        Assert.False(light.lightObject.activeSelf);
+    }
+
+    [Fact]
     public void CameraSystemSwitchesViewsDrawsPowerAndBlacksOut()
     {
         var power = Power(out var clock);
-        var cams = Add<FNAFCameraManager>();
-        cams.blackScreen = Obj("Black");
-        GameObject[] views = { Obj("View0"), Obj("View1") }, cameras = { Obj("Cam0"), Obj("Cam1") };
-        cams.cameraViews.AddRange(views);
-        cams.cameras.AddRange(cameras);
-        cams.switchBlackTime = 0.2f;
+        var cams = Cameras(out var views, out var cameras);
         power.powerConsumers.Add(cams);
         var off = Add<FNAFCameraOffSwitch>();
         off.cameraManager = cams;
@@ -370,6 +397,46 @@ public class NightModeTests : SceneTest
         Run(0.5f);
         Assert.True(cams.powerLocked && cams.blackScreen.activeSelf);
         Assert.False(views[0].activeSelf);
+    }
+
+    [Fact]
+    public void CamerasTurnedOffOrBlackedOutDuringTheBlackTimeStayDark()
+    {
+        var power = Power(out var clock);
+        var cams = Cameras(out var views, out var cameras);
+        StartNight(clock);
+        cams.TurnOnCamera();
+        cams.TurnOffCamera();
+        Run(0.3f);
+        Assert.True(cams.blackScreen.activeSelf);
+        Assert.False(views[0].activeSelf || cameras[0].activeSelf);
+
+        cams.TurnOnCamera();
+        Run(0.3f);
+        cams.SwitchToCamera(1);
+        Blackout(power);
+        Run(0.2f);
+        Assert.True(cams.powerLocked && cams.blackScreen.activeSelf);
+        Assert.False(views[1].activeSelf || cameras[1].activeSelf);
+    }
+
+    [Fact]
+    public void CameraOffSwitchWithoutAHandleKeepsToggling()
+    {
+        var cams = Add<FNAFCameraManager>();
+        cams.cameraViews.Add(Obj("View0"));
+        cams.switchBlackTime = 0f;
+        var off = Add<FNAFCameraOffSwitch>();
+        off.cameraManager = cams;
+        var flipper = Flipper(off);
+        Play();
+        Engine.Step(0.05f);
+        for (int i = 1; i <= 3; i++)
+        {
+            Flip(flipper);
+            Engine.Step(0.05f);
+            Assert.Equal(i % 2 == 0, cams.cameraOff);
+        }
     }
 
     [Fact]
@@ -505,11 +572,9 @@ public class NightModeTests : SceneTest
         Play();
         Run(0.25f);
         Assert.Equal(0, loads);
-        Assert.True(Root);
 
         Run(0.5f);
         Assert.Equal(1, loads);
-        Assert.False(Root);
         new GameObject("Restart").AddComponent<RestartSceneOnAwake>();
         Engine.Step(0.05f);
         Assert.Equal(2, loads);

@@ -63,6 +63,13 @@ namespace FNAFModeScripts
             // 等待黑屏时间
             if (switchBlackTime > 0)
                 yield return new WaitForSeconds(switchBlackTime);
+
+            // 黑屏期间被关闭或断电：保持黑屏
+            if (cameraOff)
+            {
+                switchRoutine = null;
+                yield break;
+            }
             
             GameObject targetView = cameraViews[targetIndex];
             

@@ -110,7 +110,11 @@ namespace FNAFModeScripts
 
         private IEnumerator AnimateSwitch(bool down)
         {
-            if (switchHandle == null) yield break;
+            if (switchHandle == null)
+            {
+                isAnimating = false;
+                yield break;
+            }
 
             Vector3 startP = switchHandle.localPosition;
             Quaternion startR = switchHandle.localRotation;

@@ -140,7 +140,7 @@ namespace FNAFModeScripts
 
             lightObject.SetActive(false);
             yield return new WaitForSeconds(Random.Range(0.02f, 0.08f));
-            lightObject.SetActive(true);
+            lightObject.SetActive(isOn);
         }
 
         // ============================================================
