@@ -84,23 +84,26 @@ public class StrikeTests : SceneTest
         var right = Tablet(out var left);
         FVRViveHand leftHand = Hand(SteamVR_Input_Sources.LeftHand, default), rightHand = Hand(SteamVR_Input_Sources.RightHand);
         Play();
+        Engine.Step(0.05f);
         leftHand.Input.TouchpadAxes = new Vector2(1f, 0f);
         leftHand.Input.Secondary2AxisInputAxes = new Vector2(-1f, 0f);
         for (int i = 0; i < 5; i++) left.UpdateInteraction(leftHand);
         Assert.Equal(2, right.CurrentIndex);
         Assert.Equal(new[] { false, false, true }, right.cannonUIPrefabs.Select(u => u.activeSelf));
+        leftHand.Input.TouchpadAxes = new Vector2(-1f, 0f);
+        for (int i = 0; i < 5; i++) left.UpdateInteraction(leftHand);
+        Assert.Equal(0, right.CurrentIndex);
+        Assert.Equal(new[] { true, false, false }, right.cannonUIPrefabs.Select(u => u.activeSelf));
         leftHand.Input.TouchpadAxes = new Vector2(0f, 0f);
-        left.SimStickLeft = true;
+        left.SimStickRight = true;
         left.UpdateInteraction(leftHand);
         left.UpdateInteraction(leftHand);
         Assert.Equal(1, right.CurrentIndex);
-        right.CurrentIndex = -3;
-        Assert.Equal(new[] { true, false, false }, right.cannonUIPrefabs.Select(u => u.activeSelf));
-        left.UpdateInteraction(rightHand);
-        Assert.Equal(0, right.CurrentIndex);
 
         rightHand.Input.Secondary2AxisInputAxes = new Vector2(-1f, -1f);
         rightHand.Input.TouchpadAxes = new Vector2(1f, 1f);
+        left.UpdateInteraction(rightHand);
+        Assert.Equal(1, right.CurrentIndex);
         for (int i = 0; i < 40; i++) right.UpdateInteraction(rightHand);
         Assert.Equal(300f, right.cameraPivot.localEulerAngles.y, 2);
         Assert.Equal(30f, right.cameraPivot.localEulerAngles.x, 2);
@@ -109,7 +112,7 @@ public class StrikeTests : SceneTest
         Assert.True(right.SimTrigger);
         right.UpdateInteraction(rightHand);
         Assert.False(right.SimTrigger);
-        Assert.True(right.strikeControllers[0].shouldFire);
+        Assert.Equal(new[] { false, true, false }, right.strikeControllers.Select(g => g.shouldFire));
     }
 
     [Fact]
