@@ -188,7 +188,8 @@ public class NightModeTests : SceneTest
         power.enableOnBlackout = new[] { dark };
         power.disableOnBlackout = new[] { lit };
         var door = Add<FNAFDoor>();
-        power.powerConsumers.Add(door);
+        power.powerConsumers.AddRange(new MonoBehaviour[] { null, door });
+        power.consumerWeights.AddRange(new[] { 50f, 10f });
         int depleted = 0;
         power.OnPowerDepleted += () => depleted++;
         Play();
@@ -561,6 +562,20 @@ public class NightModeTests : SceneTest
         ai.ForceMoveTo(0);
         Run(1f);
         Assert.Equal(new[] { true, false, false, false }, Poses(points));
+        ai.ForceMoveTo(1);
+        Run(0.6f);
+        Assert.True(points[2].gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AnimatronicAtLevelOneMovesOnARollOfOne()
+    {
+        var ai = Animatronic();
+        ai.AI_12AM = 1;
+        var points = Route(ai, 2);
+        Play();
+        Run(20f);
+        Assert.Equal(new[] { false, true }, Poses(points));
     }
 
     [Fact]

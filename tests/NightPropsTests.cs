@@ -235,7 +235,7 @@ public class NightPropsTests : SceneTest
         Input.SetAxis("Vertical", 0f);
         Input.PressButton("Jump");
         Engine.Step(0.05f);
-        Assert.True(player.transform.position.y > 0f);
+        Assert.Equal(Mathf.Sqrt(1.5f * 2f * 9.81f) * 0.05f, player.transform.position.y, 3);
 
         Input.SetAxis("Mouse X", 45f);
         Input.SetAxis("Mouse Y", -100f);

@@ -98,7 +98,7 @@ namespace FNAFModeScripts
             int roll = Random.Range(1, 21);
             Debug.Log($"{name} Roll = {roll} / AI Level = {currentAILevel}");
 
-            if (roll < currentAILevel)
+            if (roll <= currentAILevel)
             {
                 MoveToNextWaypoint();
             }

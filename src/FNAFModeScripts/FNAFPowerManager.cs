@@ -82,13 +82,12 @@ namespace FNAFModeScripts
                 usageEndScale = usageEndPrefab.transform.localScale;
             }
 
-            // 自动缓存 IFNAFPowerConsumer 接口
+            // 自动缓存 IFNAFPowerConsumer 接口（空位也占位，下标与 consumerWeights 对应）
             foreach (var mb in powerConsumers)
             {
                 var consumer = mb as IFNAFPowerConsumer;
-                if (consumer != null)
-                    consumerInterfaces.Add(consumer);
-                else
+                consumerInterfaces.Add(consumer);
+                if (consumer == null && mb != null)
                     Debug.LogWarning($"[PowerManager] 你添加的对象没有实现 IFNAFPowerConsumer: {mb.name}");
             }
 
@@ -127,7 +126,7 @@ namespace FNAFModeScripts
                 float totalDrain = 0f;
                 foreach (var consumer in consumerInterfaces)
                 {
-                    if (consumer.IsConsumingPower())
+                    if (consumer != null && consumer.IsConsumingPower())
                         totalDrain += consumer.GetPowerDrainRate() * Time.deltaTime;
                 }
 
@@ -141,7 +140,7 @@ namespace FNAFModeScripts
                 float usagePercent = 0f;
                 for (int i = 0; i < consumerInterfaces.Count; i++)
                 {
-                    if (consumerInterfaces[i].IsConsumingPower())
+                    if (consumerInterfaces[i] != null && consumerInterfaces[i].IsConsumingPower())
                     {
                         float weight = (i < consumerWeights.Count) ? consumerWeights[i] : 10f;
                         usagePercent += weight;

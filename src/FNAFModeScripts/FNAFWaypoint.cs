@@ -87,6 +87,7 @@ namespace FNAFModeScripts
         /// </summary>
         void DoForceMove()
         {
+            hasStartedForceMove = false;
             if (nextPoints != null && nextPoints.Length > 0)
             {
                 int totalChance = 0;

@@ -60,8 +60,9 @@ namespace FNAFModeScripts
                 verticalVelocity += gravity * Time.deltaTime; // 空中下坠
             }
 
+            move *= moveSpeed;
             move.y = verticalVelocity;
-            controller.Move(move * moveSpeed * Time.deltaTime);
+            controller.Move(move * Time.deltaTime);
         }
 
         void HandleMouseLook()
