@@ -60,7 +60,7 @@ public class StrikeTests : SceneTest
         Play();
         Engine.Step(0.05f);
         leftHand.Input.Secondary2AxisInputAxes = new Vector2(1f, 0f);
-        left.UpdateInteraction(leftHand);
+        for (int i = 0; i < 3; i++) left.UpdateInteraction(leftHand);
         Assert.Equal(1, right.CurrentIndex);
         Assert.Equal(new[] { false, true, false }, right.cannonUIPrefabs.Select(u => u.activeSelf));
         leftHand.Input.Secondary2AxisInputAxes = new Vector2(0f, 0f);
@@ -85,13 +85,21 @@ public class StrikeTests : SceneTest
         FVRViveHand leftHand = Hand(SteamVR_Input_Sources.LeftHand, default), rightHand = Hand(SteamVR_Input_Sources.RightHand);
         Play();
         Engine.Step(0.05f);
-        leftHand.Input.TouchpadAxes = new Vector2(1f, 0f);
+        void Push(float x)
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                leftHand.Input.TouchpadAxes = new Vector2(x, 0f);
+                left.UpdateInteraction(leftHand);
+                leftHand.Input.TouchpadAxes = new Vector2(0f, 0f);
+                left.UpdateInteraction(leftHand);
+            }
+        }
         leftHand.Input.Secondary2AxisInputAxes = new Vector2(-1f, 0f);
-        for (int i = 0; i < 5; i++) left.UpdateInteraction(leftHand);
+        Push(1f);
         Assert.Equal(2, right.CurrentIndex);
         Assert.Equal(new[] { false, false, true }, right.cannonUIPrefabs.Select(u => u.activeSelf));
-        leftHand.Input.TouchpadAxes = new Vector2(-1f, 0f);
-        for (int i = 0; i < 5; i++) left.UpdateInteraction(leftHand);
+        Push(-1f);
         Assert.Equal(0, right.CurrentIndex);
         Assert.Equal(new[] { true, false, false }, right.cannonUIPrefabs.Select(u => u.activeSelf));
         leftHand.Input.TouchpadAxes = new Vector2(0f, 0f);

@@ -20,6 +20,8 @@ public class AC130TabletLeftHand : FVRInteractiveObject
 
 	private Vector2 _lAxes;
 
+	private bool _stickHeld;
+
 	[Header("Debug 模拟输入")]
 	public bool SimTrigger;
 
@@ -66,16 +68,17 @@ public class AC130TabletLeftHand : FVRInteractiveObject
 				_lAxes.y = -1f;
 				SimStickDown = false;
 			}
-			// The index moves on every frame the stick stays past 0.8, not once per push; the
+			// The index moves once per push past 0.8, not on every frame the stick stays there; the
 			// CurrentIndex setter clamps it and refreshes the UI.
 			if (_lAxes.x > 0.8f)
 			{
-				tabletController.CurrentIndex++;
+				if (!_stickHeld) tabletController.CurrentIndex++;
 			}
 			else if (_lAxes.x < -0.8f)
 			{
-				tabletController.CurrentIndex--;
+				if (!_stickHeld) tabletController.CurrentIndex--;
 			}
+			_stickHeld = Mathf.Abs(_lAxes.x) > 0.8f;
 			if (hand.Input.TriggerDown || SimTrigger)
 			{
 				if (countermeasurePrefab != null)

@@ -145,7 +145,7 @@ namespace quataVex
                         StartCoroutine(Animate(animTarget, true));
                         // 返回动画延迟应考虑 delay 与 duration
                         StartCoroutine(Animate(animTarget, false,
-                            extraDelay: animTarget.delayBeforeStart + animTarget.durationToEnd + animTarget.delayBeforeReturn));
+                            extraDelay: animTarget.delayBeforeStart + animTarget.durationToEnd));
                         break;
                 }
             }

@@ -112,7 +112,7 @@ public class AirstrikeBinocular : FVRPhysicalObject
 			Debug.Log("冷却中,剩余时间: " + (cooldownTime - (Time.time - lastDeployTime)).ToString("F1") + " 秒");
 			return;
 		}
-		if (Physics.Raycast(RayOrigin.position, RayOrigin.forward, out var hitInfo, MaxDistance, HitLayers))
+		if (currentAirstrikePrefab != null && Physics.Raycast(RayOrigin.position, RayOrigin.forward, out var hitInfo, MaxDistance, HitLayers))
 		{
 			// Pitch is dropped so a strike aimed downward still spawns upright, facing where the
 			// player looked. Looking straight down leaves no heading, so world forward is used

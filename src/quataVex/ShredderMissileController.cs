@@ -44,7 +44,7 @@ namespace quataVex
             yield return new WaitForSeconds(warningDuration);
 
             // 创建导弹
-            if (missilePrefab != null && launchPos != null)
+            if (missilePrefab != null && launchPos != null && targetPos != null)
             {
                 missileInstance = Instantiate(missilePrefab, launchPos.position, Quaternion.identity);
                 StartCoroutine(FlyMissile());
