@@ -102,7 +102,6 @@ public class StrikeTests : SceneTest
         Push(-1f);
         Assert.Equal(0, right.CurrentIndex);
         Assert.Equal(new[] { true, false, false }, right.cannonUIPrefabs.Select(u => u.activeSelf));
-        leftHand.Input.TouchpadAxes = new Vector2(0f, 0f);
         left.SimStickRight = true;
         left.UpdateInteraction(leftHand);
         left.UpdateInteraction(leftHand);
