@@ -90,30 +90,28 @@ public class ChancetoNextStage : MonoBehaviour
 		{
 			return;
 		}
-		foreach (GameObject gameObject in prefabs)
+		foreach (GameObject prefab in prefabs)
 		{
-			if (gameObject != null)
+			if (prefab != null)
 			{
-				gameObject.SetActive(value: true);
+				prefab.SetActive(true);
 			}
 		}
 	}
 
 	private void HideAllPrefabs()
 	{
-		StageData[] array = stages;
-		foreach (StageData stageData in array)
+		foreach (StageData stage in stages)
 		{
-			if (stageData.activatePrefabs == null)
+			if (stage.activatePrefabs == null)
 			{
 				continue;
 			}
-			GameObject[] activatePrefabs = stageData.activatePrefabs;
-			foreach (GameObject gameObject in activatePrefabs)
+			foreach (GameObject prefab in stage.activatePrefabs)
 			{
-				if (gameObject != null)
+				if (prefab != null)
 				{
-					gameObject.SetActive(value: false);
+					prefab.SetActive(false);
 				}
 			}
 		}

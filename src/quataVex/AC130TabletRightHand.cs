@@ -93,17 +93,17 @@ public class AC130TabletRightHand : FVRPhysicalObject
 			// DeltaAngle turns the stored 0..360 euler angle into -180..180 so the clamp works
 			// across zero. For example, 350° reads as -10°, and a full-right stick at speed 2
 			// makes it -8°. The step is applied per frame, not per second.
-			float y = Mathf.Clamp(Mathf.DeltaAngle(0f, cameraPivot.localEulerAngles.y) + _rAxes.x * rotationSpeed, 0f - yawLimit, yawLimit);
-			float x = Mathf.Clamp(Mathf.DeltaAngle(0f, cameraPivot.localEulerAngles.x) - _rAxes.y * rotationSpeed, 0f - pitchLimit, pitchLimit);
+			float y = Mathf.Clamp(Mathf.DeltaAngle(0f, cameraPivot.localEulerAngles.y) + _rAxes.x * rotationSpeed, -yawLimit, yawLimit);
+			float x = Mathf.Clamp(Mathf.DeltaAngle(0f, cameraPivot.localEulerAngles.x) - _rAxes.y * rotationSpeed, -pitchLimit, pitchLimit);
 			cameraPivot.localRotation = Quaternion.Euler(x, y, 0f);
 			if (hand.Input.TriggerDown || SimTrigger)
 			{
 				if (strikeControllers != null && strikeControllers.Length > 0)
 				{
-					OrbitalStrikeController orbitalStrikeController = strikeControllers[currentIndex];
-					if (orbitalStrikeController != null)
+					OrbitalStrikeController selected = strikeControllers[currentIndex];
+					if (selected != null)
 					{
-						orbitalStrikeController.shouldFire = true;
+						selected.shouldFire = true;
 					}
 				}
 				SimTrigger = false;

@@ -58,7 +58,7 @@ public class AirstrikeBinocular : FVRPhysicalObject
 	private void Start()
 	{
 		currentAirstrikePrefab = defaultAirstrikePrefab;
-		currentTypeName = ((defaultAirstrikePrefab != null) ? defaultAirstrikePrefab.name : "None");
+		currentTypeName = defaultAirstrikePrefab != null ? defaultAirstrikePrefab.name : "None";
 		if (menuCanvas != null)
 		{
 			menuCanvas.SetActive(false);
@@ -88,7 +88,7 @@ public class AirstrikeBinocular : FVRPhysicalObject
 	{
 		currentAirstrikePrefab = prefab;
 		currentAirstrikeClips = clips;
-		currentTypeName = ((prefab != null) ? prefab.name : "None");
+		currentTypeName = prefab != null ? prefab.name : "None";
 		Debug.Log("当前空袭类型切换为: " + currentTypeName);
 	}
 
@@ -123,16 +123,14 @@ public class AirstrikeBinocular : FVRPhysicalObject
 			{
 				forward = Vector3.forward;
 			}
-			Quaternion quaternion = Quaternion.LookRotation(forward, Vector3.up);
-			Quaternion rotation = quaternion * Quaternion.Euler(rotationOffsetEuler);
-			UnityEngine.Object.Instantiate(currentAirstrikePrefab, hitInfo.point, rotation);
+			Quaternion rotation = Quaternion.LookRotation(forward, Vector3.up) * Quaternion.Euler(rotationOffsetEuler);
+			Instantiate(currentAirstrikePrefab, hitInfo.point, rotation);
 			Debug.Log("释放空袭: " + currentTypeName + " 于位置 " + hitInfo.point + "，旋转: " + rotation.eulerAngles);
 			// The cooldown starts only on a hit, so a miss can be retried on the next frame.
 			lastDeployTime = Time.time;
 			if (audioSource != null && currentAirstrikeClips != null && currentAirstrikeClips.Length != 0)
 			{
-				AudioClip audioClip = currentAirstrikeClips[UnityEngine.Random.Range(0, currentAirstrikeClips.Length)];
-				audioSource.PlayOneShot(audioClip);
+				audioSource.PlayOneShot(currentAirstrikeClips[UnityEngine.Random.Range(0, currentAirstrikeClips.Length)]);
 			}
 			if (hand != null)
 			{

@@ -30,21 +30,20 @@ public class AirstrikeDebugger : MonoBehaviour
 
 	private void Update()
 	{
-		float axis = Input.GetAxis("Horizontal");
-		float axis2 = Input.GetAxis("Vertical");
-		Vector3 vector = (base.transform.right * axis + base.transform.forward * axis2) * moveSpeed * Time.deltaTime;
-		base.transform.position += vector;
-		float num = Input.GetAxis("Mouse X") * mouseSensitivity;
-		float num2 = Input.GetAxis("Mouse Y") * mouseSensitivity;
-		rotationY += num;
-		rotationX -= num2;
+		float moveX = Input.GetAxis("Horizontal");
+		float moveZ = Input.GetAxis("Vertical");
+		transform.position += (transform.right * moveX + transform.forward * moveZ) * moveSpeed * Time.deltaTime;
+		float mouseX = Input.GetAxis("Mouse X") * mouseSensitivity;
+		float mouseY = Input.GetAxis("Mouse Y") * mouseSensitivity;
+		rotationY += mouseX;
+		rotationX -= mouseY;
 		rotationX = Mathf.Clamp(rotationX, -80f, 80f);
-		base.transform.rotation = Quaternion.Euler(rotationX, rotationY, 0f);
+		transform.rotation = Quaternion.Euler(rotationX, rotationY, 0f);
 		if (headTransform != null)
 		{
 			// Keeps the head 1.6 units above this transform, with the same rotation.
-			headTransform.position = base.transform.position + Vector3.up * 1.6f;
-			headTransform.rotation = base.transform.rotation;
+			headTransform.position = transform.position + Vector3.up * 1.6f;
+			headTransform.rotation = transform.rotation;
 		}
 	}
 }

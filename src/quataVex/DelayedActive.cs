@@ -30,7 +30,7 @@ public class DelayedActive : MonoBehaviour
 		{
 			if (prefabsToActivate[i] != null)
 			{
-				prefabsToActivate[i].SetActive(value: true);
+				prefabsToActivate[i].SetActive(true);
 			}
 		}
 	}

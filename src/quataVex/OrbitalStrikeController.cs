@@ -114,7 +114,7 @@ namespace quataVex
 
             if (explosionPrefab != null)
             {
-                GameObject explosion = Instantiate(explosionPrefab, shell.transform.position, Quaternion.identity);
+                Instantiate(explosionPrefab, shell.transform.position, Quaternion.identity);
             }
         }
     }
