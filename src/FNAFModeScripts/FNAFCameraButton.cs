@@ -102,7 +102,7 @@ namespace FNAFModeScripts
             animCoroutine = StartCoroutine(AnimateSwitch(down));
         }
 
-        System.Collections.IEnumerator AnimateSwitch(bool down)
+        IEnumerator AnimateSwitch(bool down)
         {
             if (switchHandle == null) yield break;
 

@@ -5,7 +5,7 @@ namespace FNAFModeScripts
     public class NightStartOnAwake : MonoBehaviour
     {
         [Header("夜晚时钟")]
-        public FNAFModeScripts.FNAFNightClock nightClock;
+        public FNAFNightClock nightClock;
 
         [Header("要激活的玩具 Prefabs（默认隐藏）")]
         public GameObject[] toyPrefabsToEnable;
@@ -14,10 +14,10 @@ namespace FNAFModeScripts
         public GameObject[] propPrefabsToDisable;
 
         [Header("夜晚开始时要启用的 AI 脚本")]
-        public FNAFModeScripts.FNAFAnimatronicAI[] aiScriptsToEnable;
+        public FNAFAnimatronicAI[] aiScriptsToEnable;
 
         [Header("夜晚开始时要关闭的 AI 脚本")]
-        public FNAFModeScripts.FNAFAnimatronicAI[] aiScriptsToDisable;
+        public FNAFAnimatronicAI[] aiScriptsToDisable;
 
         void Awake()
         {

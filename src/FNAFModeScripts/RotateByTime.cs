@@ -6,7 +6,6 @@
  * direction, after an optional pause, and every other entry stops for good.
  */
 using UnityEngine;
-using FNAFModeScripts; 
 
 namespace FNAFModeScripts
 {
