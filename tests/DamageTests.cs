@@ -1,5 +1,5 @@
 /*
- * Damage areas and effects, jobs D1-D5. The test sends the physics messages, as the physics
+ * Damage areas and effects. The test sends the physics messages, as the physics
  * engine would.
  */
 using System.Linq;

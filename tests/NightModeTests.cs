@@ -1,5 +1,5 @@
 /*
- * Night mode core, jobs N1-N10: menu, night start, clock, power, door, light, cameras, fan,
+ * Night mode core: menu, night start, clock, power, door, light, cameras, fan,
  * animatronic AI and scene restart, each built as a scene joins them.
  */
 using System.Linq;

@@ -1,5 +1,5 @@
 /*
- * Night mode props, jobs N11-N17: stages, the door scare event, timed toggles, random appearance,
+ * Night mode props: stages, the door scare event, timed toggles, random appearance,
  * rotation, tablet pages and the desktop debug controller.
  */
 using System.Linq;

@@ -1,5 +1,5 @@
 /*
- * Strike tools, jobs S1-S15. The test is the game's hand where one is held: it calls
+ * Strike tools. The test is the game's hand where one is held: it calls
  * UpdateInteraction each step. Prefabs are inactive objects wired to their own children.
  */
 using System.Linq;
